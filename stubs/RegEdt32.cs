@@ -16,9 +16,10 @@ namespace NullAdapterInstall.Stubs
         {
             RegistryKey key = null;
 
-            foreach (string line in File.ReadAllLines(args[args.Length - 1]))
+            foreach (string untrimmed in File.ReadAllLines(args[args.Length - 1]))
             {
-                Match match = keyLine.Match(line.Trim());
+                string line = untrimmed.Trim();
+                Match match = keyLine.Match(line);
                 if (match.Success)
                 {
                     if (key != null)
@@ -27,7 +28,7 @@ namespace NullAdapterInstall.Stubs
                     continue;
                 }
 
-                match = valueLine.Match(line.Trim());
+                match = valueLine.Match(line);
                 if (match.Success && key != null)
                     key.SetValue(unescape(match.Groups[2].Value), unescape(match.Groups[3].Value));
             }
