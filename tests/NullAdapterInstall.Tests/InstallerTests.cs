@@ -46,8 +46,8 @@ namespace NullAdapterInstall.Tests
             {
                 proc.StandardInput.WriteLine(answer);
                 proc.StandardInput.Close();
-                string error = proc.StandardError.ReadToEndAsync().Result;
-                string output = proc.StandardOutput.ReadToEnd() + error;
+                var error = proc.StandardError.ReadToEndAsync();
+                string output = proc.StandardOutput.ReadToEnd() + error.Result;
                 proc.WaitForExit();
                 return output;
             }
