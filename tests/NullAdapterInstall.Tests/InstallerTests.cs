@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace NullAdapterInstall.Tests
@@ -46,7 +47,7 @@ namespace NullAdapterInstall.Tests
             {
                 proc.StandardInput.WriteLine(answer);
                 proc.StandardInput.Close();
-                var error = proc.StandardError.ReadToEndAsync();
+                Task<string> error = proc.StandardError.ReadToEndAsync();
                 string output = proc.StandardOutput.ReadToEnd() + error.Result;
                 proc.WaitForExit();
                 return output;
