@@ -81,9 +81,8 @@ namespace NullAdapterInstall
         {
             using (RegistryKey localmachinereg = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
             {
-                // The key is opened for writing, so lacking write access can throw even though
-                // this is only a check.
-                using (RegistryKey clsidKey = localmachinereg.OpenSubKey(@String.Format(@"SOFTWARE\Classes\CLSID\{0}", clsId), true))
+                // The key is opened read-only, as this is only a check.
+                using (RegistryKey clsidKey = localmachinereg.OpenSubKey(@String.Format(@"SOFTWARE\Classes\CLSID\{0}", clsId), false))
                 {
                     if (clsidKey != null)
                         return true;
