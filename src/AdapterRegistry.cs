@@ -58,10 +58,12 @@ namespace NullAdapterInstall
 
         public void importRegistry(string filename)
         {
-            // The import runs silently with /s, so no confirmation prompt appears and no result is
-            // reported back.
+            // The import runs silently with /s, so no confirmation prompt appears; a failure shows
+            // only in the exit code.
             Process proc = Process.Start(@"C:\Windows\SysWOW64\regedt32.exe", "/s \"" + filename + "\"");
             proc.WaitForExit();
+            if (proc.ExitCode != 0)
+                throw new Exception(String.Format("regedt32 failed with exit code {0}: {1}", proc.ExitCode, filename));
         }
 
         public void deleteFromRegistry(string clsId)

@@ -39,9 +39,8 @@ namespace NullAdapterInstall
                 // changes.
                 if(Console.ReadLine() == "y") 
                 {
-                    // Assemblies are unregistered before the registry key is deleted, and regasm
-                    // failures are not checked, so the key is removed even if unregistration
-                    // failed.
+                    // Assemblies are unregistered before the registry key is deleted, and a regasm
+                    // failure throws, so the key stays if unregistration failed.
                     ImportDllToGac(managementAssemblyPath, true);
                     ImportDllToGac(runTimeAssemblyPath, true);
 
@@ -81,7 +80,7 @@ namespace NullAdapterInstall
                     Console.WriteLine("New registry file created \"Install.reg\"...");
                     Console.WriteLine("Importing registry file...");
                     // The registry file is imported before the assemblies are registered, and both
-                    // steps wait for their process to exit.
+                    // steps wait for their process to exit and throw if it failed.
                     ImportRegistryFile(registryFile);
                     Console.WriteLine("Done importing registry file...");
                     Console.WriteLine("Importing Run Time Assembly to GAC");

@@ -69,6 +69,17 @@ namespace NullAdapterInstall.Tests
         }
 
         [Fact]
+        public void InstallFailsWhenRegasmFails()
+        {
+            File.WriteAllText(Path.Combine(folder, managementAssembly), "");
+
+            string output = Run("y");
+
+            Assert.Contains("regasm failed with exit code 100", output);
+            Assert.DoesNotContain("Installation complete", output);
+        }
+
+        [Fact]
         public void UninstallUnregistersAndDeletesTheKey()
         {
             Run("y");
