@@ -46,8 +46,8 @@ namespace NullAdapterInstall
                 throw new FileNotFoundException("File not found", managementAssemblyPath);
 
             readRegistry();
-            Regex inboundAssemblyPath = new Regex("\"AdapterMgmtAssemblyPath\"=\"\"");
-            content = inboundAssemblyPath.Replace(content, String.Format("\"AdapterMgmtAssemblyPath\"=\"{0}\"", managementAssemblyPath.Replace("\\", "\\\\")));
+            Regex adapterMgmtAssemblyPath = new Regex("\"AdapterMgmtAssemblyPath\"=\"\"");
+            content = adapterMgmtAssemblyPath.Replace(content, String.Format("\"AdapterMgmtAssemblyPath\"=\"{0}\"", managementAssemblyPath.Replace("\\", "\\\\")));
         }
 
         public void saveRegistry(string fileName)
