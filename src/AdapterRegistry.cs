@@ -84,7 +84,7 @@ namespace NullAdapterInstall
             using (RegistryKey localmachinereg = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
             {
                 // The key is opened read-only, as this is only a check.
-                using (RegistryKey clsidKey = localmachinereg.OpenSubKey(@String.Format(@"SOFTWARE\Classes\CLSID\{0}", clsId), false))
+                using (RegistryKey clsidKey = localmachinereg.OpenSubKey(String.Format(@"SOFTWARE\Classes\CLSID\{0}", clsId), false))
                 {
                     if (clsidKey != null)
                         return true;
