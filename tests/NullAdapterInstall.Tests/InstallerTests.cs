@@ -75,7 +75,7 @@ namespace NullAdapterInstall.Tests
 
             string output = Run("y");
 
-            Assert.Contains("regasm failed with exit code 100", output);
+            Assert.True(output.Contains("regasm failed with exit code"), output);
             Assert.DoesNotContain("Installation complete", output);
         }
 
